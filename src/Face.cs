@@ -30,8 +30,8 @@ public class Face : MonoBehaviour
         // With no mesh the coroutine never starts, so the face never blinks.
         if (faceMesh != null)
         {
-            // Always drives blend shape index 0. The name field is not consulted here.
-            blendShapeIndex = 0;
+            // Drives the blend shape that blinkBlendShapeName names on this mesh.
+            blendShapeIndex = faceMesh.sharedMesh.GetBlendShapeIndex(blinkBlendShapeName);
             StartCoroutine(BlinkRoutine());
         }
         else
