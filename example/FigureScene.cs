@@ -98,10 +98,17 @@ public class FigureScene
         Vector3 centre = Camera.main.WorldToScreenPoint(handle.transform.position), mouse = Input.mousePosition;
         bool over = centre.z > 0 && Math.Pow(centre.x - mouse.x, 2) + Math.Pow(centre.y - mouse.y, 2) <= 400;
         if (over != hovering) Send(handle, (hovering = over) ? "OnMouseEnter" : "OnMouseExit");
-        if (over && Input.GetMouseButtonDown(0)) Send(handle, "OnMouseDown");
+        if (over && Input.GetMouseButtonDown(0))
+        {
+            pressed = true;
+            Send(handle, "OnMouseDown");
+        }
         else if (pressed && Input.GetKey(KeyCode.Mouse0)) Send(handle, "OnMouseDrag");
-        else if (pressed) Send(handle, "OnMouseUp");
-        pressed = Input.GetKey(KeyCode.Mouse0) && (pressed || over && Input.GetMouseButtonDown(0));
+        else if (pressed)
+        {
+            pressed = false;
+            Send(handle, "OnMouseUp");
+        }
     }
 
     // null resumes next frame; WaitForSeconds once the frame times since the yield reach its seconds.
