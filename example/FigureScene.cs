@@ -84,11 +84,13 @@ public class FigureScene
         ResumeCoroutines();
 
         Transform view = cameraManager.transform, target = handle.transform;
-        return $"#{++frame} cursor {Cursor.lockState} {(Cursor.visible ? "shown" : "hidden")} | camera {view.position} {view.eulerAngles}" +
-            $" | {ui.modeTextTMP.text} texts {(ui.modeTextTMP.gameObject.activeSelf ? "shown" : "hidden")}/{(ui.instructionsTextTMP.gameObject.activeSelf ? "shown" : "hidden")}" +
+        return $"#{++frame} cursor {Cursor.lockState} {Shown(Cursor.visible)} | camera {view.position} {view.eulerAngles}" +
+            $" | {ui.modeTextTMP.text} texts {Shown(ui.modeTextTMP.gameObject.activeSelf)}/{Shown(ui.instructionsTextTMP.gameObject.activeSelf)}" +
             $" | handle {target.position} {target.eulerAngles} {handle.GetComponent<MeshRenderer>().material.color}" +
             $" | blink {faceMesh.GetBlendShapeWeight(faceMesh.sharedMesh.GetBlendShapeIndex("Blink"))}";
     }
+
+    static string Shown(bool shown) => shown ? "shown" : "hidden";
 
     static float Axis(KeyCode positive, KeyCode negative) => (Input.GetKey(positive) ? 1 : 0) - (Input.GetKey(negative) ? 1 : 0);
 
