@@ -35,7 +35,7 @@ public class CameraManager : MonoBehaviour
     {
         // Seed the angles from the scene pose so the first mouse movement doesn't snap the view.
         Vector3 euler = transform.eulerAngles;
-        pitch = euler.x;
+        pitch = euler.x > 180f ? euler.x - 360f : euler.x;
         yaw = euler.y;
         
         ApplyCurrentMode();

@@ -70,6 +70,12 @@ public class FigureTests
         Run(scene, "rmb", "W mx=5 dt=1");
         Assert.Equal(before, view.position);
         Near(89, 90, 0, view.eulerAngles);
+        // A scene pose tilted up keeps its pitch on the first roam frame.
+        scene = new FigureScene();
+        scene.cameraManager.transform.eulerAngles = new Vector3(350, 0, 0);
+        scene.Start();
+        Run(scene, "");
+        Near(350, 0, 0, scene.cameraManager.transform.eulerAngles);
     }
 
     [Fact]
