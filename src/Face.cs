@@ -60,8 +60,8 @@ public class Face : MonoBehaviour
                 {
                     timer += Time.deltaTime;
                     // 线性插值：0% 到 100%
-                    float time = Mathf.Lerp(0f, 100f, timer / closeDuration);
-                    faceMesh.SetBlendShapeWeight(blendShapeIndex, time);
+                    float weight = Mathf.Lerp(0f, 100f, timer / closeDuration);
+                    faceMesh.SetBlendShapeWeight(blendShapeIndex, weight);
                     yield return null; 
                 }
                 // Pin the exact endpoint, since the last frame's timer rarely lands on the
@@ -78,8 +78,8 @@ public class Face : MonoBehaviour
                 {
                     timer += Time.deltaTime;
                     // 线性插值：100% 到 0%
-                    float time = Mathf.Lerp(100f, 0f, timer / openDuration);
-                    faceMesh.SetBlendShapeWeight(blendShapeIndex, time);
+                    float weight = Mathf.Lerp(100f, 0f, timer / openDuration);
+                    faceMesh.SetBlendShapeWeight(blendShapeIndex, weight);
                     yield return null;
                 }
                 faceMesh.SetBlendShapeWeight(blendShapeIndex, 0f);
